@@ -428,6 +428,9 @@ namespace Lormezo.Core.Serialization
             XElement element = new XElement("Reference");
             element.Add(new XElement("Id", reference.Id));
 
+            if (!String.IsNullOrEmpty(reference.AbstractNote))
+                element.Add(new XElement("Abstract", reference.AbstractNote));
+
             if (!String.IsNullOrEmpty(reference.CreateUser))
                 element.Add(new XElement("CreateUser", reference.CreateUser));
 
@@ -896,7 +899,7 @@ namespace Lormezo.Core.Serialization
 
             int i = pathToDictionaryDirectory.LastIndexOf(Path.DirectorySeparatorChar);
 
-            if (i > 0)
+            if (i >= 0)
                 return pathToDictionaryDirectory.Substring(i + 1);
             else
                 return null;

@@ -1,0 +1,7 @@
+namespace lormeZo.Service.Contracts.Data
+{
+    public class Category
+    {
+        public long Id { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace lormeZo.Service.Contracts.Data
+{
+    public class Tag
+    {
+        public string Title { get; set; }
+    }
+}

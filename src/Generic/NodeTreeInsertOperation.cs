@@ -1,0 +1,7 @@
+namespace Lormezo.Core.Generic
+{
+    public enum NodeTreeInsertOperation
+    {
+        Child
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Lormezo.Core.Serialization
+{
+    [Serializable]
+    public class ServerConnection
+    {
+    }
+}
