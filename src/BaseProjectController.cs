@@ -40,16 +40,16 @@ namespace Lormezo.Core
         }
 
         /// <summary>
-        /// This, categoryCache and articleCategoriesCache all refer to the one process-wide
-        /// MemoryCache.Default instance. Article ids, category ids and article-category lists all
-        /// share one key space and one lifetime. ClearCache empties all three, along with anything
-        /// else in the process that uses MemoryCache.Default.
+        /// This refers to the one process-wide MemoryCache.Default instance; categoryCache and
+        /// articleCategoriesCache are this controller's own, so an article, a category and an
+        /// article's categories cached under the same id are kept apart. ClearCache empties all
+        /// three, along with anything else in the process that uses MemoryCache.Default.
         /// </summary>
         private ObjectCache cache = MemoryCache.Default;
 
-        private ObjectCache categoryCache = MemoryCache.Default;
+        private ObjectCache categoryCache = new MemoryCache("categories");
 
-        private ObjectCache articleCategoriesCache = MemoryCache.Default;
+        private ObjectCache articleCategoriesCache = new MemoryCache("articleCategories");
 
         /// <summary>
         /// String literals are interned, so this refers to the same object in every controller
@@ -116,12 +116,11 @@ namespace Lormezo.Core
         /// </summary>
         protected void ClearCache()
         {
-            // The cast only works because the field holds MemoryCache.Default; any other
-            // ObjectCache assigned here would throw InvalidCastException. Since all three cache
-            // fields share that instance, this also drops cached categories and article-category
-            // lists.
-            foreach (KeyValuePair<string, object> o in (MemoryCache)cache)
-                cache.Remove(o.Key);
+            // The cast only works because each field holds a MemoryCache; any other ObjectCache
+            // assigned here would throw InvalidCastException.
+            foreach (ObjectCache c in new ObjectCache[] { cache, categoryCache, articleCategoriesCache })
+                foreach (KeyValuePair<string, object> o in (MemoryCache)c)
+                    c.Remove(o.Key);
         }
 
         public abstract void RenameProject(string title);
@@ -886,19 +885,19 @@ namespace Lormezo.Core
         public string GenerateId(int length)
         {
             string s = "";
-            // Random.Next(min, max) excludes max, so only 'a' to 'y' and 'A' to 'Y' are produced,
-            // 50 letters in all. Each position picks the case first with Next(2), which gives 0 or
-            // 1. The 'x' start value is always overwritten. A length of zero or less returns an
+            // Random.Next(min, max) excludes max, so max is one past 'z' and 'Z': all 52 letters
+            // are produced. Each position picks the case first with Next(2), which gives 0 or 1.
+            // The 'x' start value is always overwritten. A length of zero or less returns an
             // empty string.
             for (int i = 0; i < length; i++)
             {
                 int r = rnd.Next(2);
                 char c = 'x';
                 if (r == 0) // use lowercase
-                    c = (char)rnd.Next('a', 'z');
+                    c = (char)rnd.Next('a', 'z' + 1);
                 else
                     // use uppercase
-                    c = (char)rnd.Next('A', 'Z');
+                    c = (char)rnd.Next('A', 'Z' + 1);
 
                 s += c.ToString();
             }
@@ -917,7 +916,7 @@ namespace Lormezo.Core
 
             // Ids are drawn until GetArticleById finds no article with that id. The lookup uses
             // the default useDraft of false. Each attempt costs one back-end lookup; with 16
-            // letters from a 50-letter set, repeats are rare.
+            // letters from a 52-letter set, repeats are rare.
             do
             {
                 id = GenerateId(16);
@@ -1118,9 +1117,8 @@ namespace Lormezo.Core
             if (category != null)
             {
                 CacheItemPolicy cacheItemPolicy = new CacheItemPolicy { AbsoluteExpiration = DateTimeOffset.Now.AddMinutes(10) };
-                // The long id becomes the string key, e.g. 42 becomes "42". It therefore shares
-                // the key space with article ids in the same MemoryCache instance. As with
-                // articles, Add keeps any existing entry rather than replacing it.
+                // The long id becomes the string key, e.g. 42 becomes "42". As with articles, Add
+                // keeps any existing entry rather than replacing it.
                 categoryCache.Add(category.Id.ToString(), category, cacheItemPolicy);
             }
         }
@@ -1132,8 +1130,7 @@ namespace Lormezo.Core
 
         protected Category GetCategoryFromCache(long categoryId)
         {
-            // Returns null on a miss, when the entry expires between the check and the read, or
-            // when the key holds a non-Category value.
+            // Returns null on a miss, or when the entry expires between the check and the read.
             if (categoryCache.Contains(categoryId.ToString()))
                 return categoryCache[categoryId.ToString()] as Category;
             else
@@ -1145,7 +1142,7 @@ namespace Lormezo.Core
             CacheItemPolicy cacheItemPolicy = new CacheItemPolicy { AbsoluteExpiration = DateTimeOffset.Now.AddMinutes(10) };
             // MemoryCache.Add throws ArgumentNullException for a null key or value, so articleId
             // and categories must both be non-null. Unlike the article and category adders, there
-            // is no null guard here. An existing entry for the same article is kept, not replaced.
+            // is no null guard here. An existing list for the same article is kept, not replaced.
             articleCategoriesCache.Add(articleId, categories, cacheItemPolicy);
         }
 
