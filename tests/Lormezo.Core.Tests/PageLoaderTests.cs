@@ -1,0 +1,66 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Lormezo.Core.Utilities;
+using Xunit;
+
+namespace Lormezo.Core.Tests
+{
+    public class PageLoaderTests
+    {
+        private const string Page = "<html><head><title>Owls</title></head><body class=\"main\"><img src=\"img/owl.png\"><a href='/about.html'>About</a>"
+            + "<a href=\"notes/a.html\">Notes</a><img src=\"/logo.png\"><a href=\"http://other.example/x\">X</a></body></html>";
+
+        private static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        [Fact]
+        public async Task PageIsLoadedWithItsTitleAndItsBodyWithAbsoluteLinks()
+        {
+            string site = "http://127.0.0.1:" + FreePort();
+            using (HttpListener server = new HttpListener())
+            {
+                server.Prefixes.Add(site + "/");
+                server.Start();
+                Task serve = server.GetContextAsync().ContinueWith(t =>
+                {
+                    byte[] body = Encoding.UTF8.GetBytes(Page);
+                    t.Result.Response.OutputStream.Write(body, 0, body.Length);
+                    t.Result.Response.Close();
+                });
+
+                PageLoader.LoadFromUrl(site + "/wiki/page.html", out string content, out string title);
+                await serve;
+
+                Assert.Equal("Owls", title);
+                Assert.Equal("<img src=\"" + site + "/wiki/img/owl.png\"><a href=\"" + site + "/about.html\">About</a><a href=\"" + site + "/wiki/notes/a.html\">Notes</a>"
+                    + "<img src=\"" + site + "/logo.png\"><a href=\"http://other.example/x\">X</a>", content);
+            }
+        }
+
+        [Fact]
+        public void UrlThatNobodyServesGivesNoContentAndTheUrlAsTitle()
+        {
+            string url = "http://127.0.0.1:" + FreePort() + "/page.html";
+
+            PageLoader.LoadFromUrl(url, out string content, out string title);
+
+            Assert.Null(content);
+            Assert.Equal(url, title);
+        }
+
+        [Fact]
+        public void HtmlOfAFolderUrlIsMadeAbsoluteBelowThatFolder()
+        {
+            Assert.Equal("<a href=\"https://site.example/docs/a.html\">A</a><img src=\"https://site.example/i.png\">",
+                PageLoader.ConvertHtml("https://site.example/docs", "<body><a href=\"a.html\">A</a><img src=\"/i.png\"></body>"));
+        }
+    }
+}
