@@ -21,12 +21,13 @@ namespace Lormezo.Core.Example
             string projectFile = Path.Combine(dir, "project.json");
             string indexFile = Path.Combine(dir, "index.xml");
             string tagsFile = Path.Combine(dir, "tags.xml");
+            DateTime now = DateTime.Now;
 
             Serializer.SaveProject(new Project { Id = BaseProjectController.GenerateProjectId(), Title = "Field notes" }, projectFile);
             Serializer.SaveIndex(new List<ArticleEntry>
             {
-                new ArticleEntry { Id = "home", Title = "Home", CreateUser = "ann", CreateDate = DateTime.Now, ModifyUser = "ann", ModifyDate = DateTime.Now },
-                new ArticleEntry { Id = "birds", Title = "Birds", CreateUser = "ann", CreateDate = DateTime.Now, ModifyUser = "bob", ModifyDate = DateTime.Now }
+                new ArticleEntry { Id = "home", Title = "Home", CreateUser = "ann", CreateDate = now, ModifyUser = "ann", ModifyDate = now },
+                new ArticleEntry { Id = "birds", Title = "Birds", CreateUser = "ann", CreateDate = now, ModifyUser = "bob", ModifyDate = now }
             }, indexFile);
             Serializer.SaveTags(new List<Tag> { new Tag { Title = "nature" }, new Tag { Title = "draft" } }, tagsFile);
 
