@@ -215,6 +215,7 @@ namespace Lormezo.Core.Serialization
         public static ITree<TermEntry> OpenOutline(string filename)
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new OutlineBinder();
 
             using (FileStream fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
             {

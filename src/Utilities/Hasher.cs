@@ -6,13 +6,15 @@ namespace Lormezo.Core.Utilities
 {
     public static class Hasher
     {
+        private const int Iterations = 100000;
+
         public static String Hash(String password)
         {
-            using (Rfc2898DeriveBytes deriveBytes = new Rfc2898DeriveBytes(password, 20, 10))
+            using (Rfc2898DeriveBytes deriveBytes = new Rfc2898DeriveBytes(password, 20, Iterations))
             {
                 String pw = Convert.ToBase64String(deriveBytes.GetBytes(25));
                 String salt = Convert.ToBase64String(deriveBytes.Salt);
-                return "10." + salt + "." + pw;
+                return Iterations + "." + salt + "." + pw;
             }
         }
 

@@ -13,6 +13,7 @@ namespace Lormezo.Core.Utilities
         {
             content = null;
             title = url;
+            int status = 0;
 
             Stream istream = null;
             StreamReader ireader = null;
@@ -24,6 +25,7 @@ namespace Lormezo.Core.Utilities
                 irequest.Accept = "gzip, deflate";
                 irequest.Referer = "http://www.wordbase.example";
                 WebResponse iresponse = (WebResponse)irequest.GetResponse();
+                status = (int)((HttpWebResponse)iresponse).StatusCode;
                 istream = iresponse.GetResponseStream();
                 ireader = new StreamReader(istream);
                 url = iresponse.ResponseUri.ToString();
@@ -31,6 +33,8 @@ namespace Lormezo.Core.Utilities
             }
             catch (System.Exception e)
             {
+                if (e is WebException we && we.Response is HttpWebResponse errorResponse)
+                    status = (int)errorResponse.StatusCode;
                 log.Error("Exception in LoadFromUrl", e);
             }
             finally
@@ -51,7 +55,7 @@ namespace Lormezo.Core.Utilities
                 }
                 content = ConvertHtml(url, content);
             }
-            return 200;
+            return status;
         }
 
         public static string ConvertHtml(string url, string content)
@@ -91,7 +95,7 @@ namespace Lormezo.Core.Utilities
                 content = requestMatch.Result("${body}");
             }
 
-            request = new Regex("src\\s*=\\s*(?:\"|')?(?!http)(?!/)(?<imgSrc>[^\"'>]+)[\"'>]", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+            request = new Regex("src\\s*=\\s*(?:\"|')?(?!http)(?!/)(?<imgSrc>[^\"'>]+)(?:[\"']|(?=>))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
             requestMatch = request.Match(content);
             if (requestMatch.Success)
             {
@@ -99,14 +103,14 @@ namespace Lormezo.Core.Utilities
                 content = request.Replace(content, replace);
             }
 
-            request = new Regex("src\\s*=\\s*(?:\"|')?(?!http)(?<imgSrc>[/]+[^\"'>]+)[\"'>]", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+            request = new Regex("src\\s*=\\s*(?:\"|')?(?!http)(?<imgSrc>[/](?!/)[^\"'>]+)(?:[\"']|(?=>))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
             requestMatch = request.Match(content);
             if (requestMatch.Success)
             {
                 content = request.Replace(content, "src=\"" + fulldomain + "${imgSrc}\"");
             }
 
-            request = new Regex("href\\s*=\\s*(?:\"|')?(?!http)(?!/)(?<href>[^\"'>]+)[\"'>]", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+            request = new Regex("href\\s*=\\s*(?:\"|')?(?!http)(?!/)(?<href>[^\"'>]+)(?:[\"']|(?=>))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
             requestMatch = request.Match(content);
             if (requestMatch.Success)
             {
@@ -114,7 +118,7 @@ namespace Lormezo.Core.Utilities
                 content = request.Replace(content, replace);
             }
 
-            request = new Regex("href\\s*=\\s*(?:\"|')?(?!http)(?<href>[/]+[^\"'>]+)[\"'>]", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+            request = new Regex("href\\s*=\\s*(?:\"|')?(?!http)(?<href>[/](?!/)[^\"'>]+)(?:[\"']|(?=>))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
             requestMatch = request.Match(content);
             if (requestMatch.Success)
             {

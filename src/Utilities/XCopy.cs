@@ -8,12 +8,13 @@ namespace Lormezo.Core.Utilities
         public static void Copy(string sourceDirectory, string destinationDirectory)
         {
             DirectoryInfo diSource = new DirectoryInfo(sourceDirectory);
-            DirectoryInfo[] directories = diSource.GetDirectories();
 
             if (!diSource.Exists)
             {
                 throw new DirectoryNotFoundException("Source directory does not exist or could not be found: " + sourceDirectory);
             }
+
+            DirectoryInfo[] directories = diSource.GetDirectories();
 
             if (!Directory.Exists(destinationDirectory))
                 Directory.CreateDirectory(destinationDirectory);

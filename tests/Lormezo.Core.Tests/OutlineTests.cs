@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Lormezo.Core.Generic;
 using Lormezo.Core.Serialization;
 using Xunit;
@@ -30,6 +33,12 @@ namespace Lormezo.Core.Tests
             Assert.Equal("b:Birds(o:Owls,c:Crows),f:Fish", Shape(opened));
             Assert.Same(opened.Children[0], opened.Children[0].Children[1].Parent);
             Assert.Equal("Red", opened.Children[0].Data.Color);
+
+            using (FileStream fs = File.Create(PathOf("other.bin")))
+            {
+                new BinaryFormatter().Serialize(fs, new List<string> { "not an outline" });
+            }
+            Assert.Throws<SerializationException>(() => Serializer.OpenOutline(PathOf("other.bin")));
         }
 
         [Fact]

@@ -10,7 +10,8 @@ namespace Lormezo.Core.Tests
     public class PageLoaderTests
     {
         private const string Page = "<html><head><title>Owls</title></head><body class=\"main\"><img src=\"img/owl.png\"><a href='/about.html'>About</a>"
-            + "<a href=\"notes/a.html\">Notes</a><img src=\"/logo.png\"><a href=\"http://other.example/x\">X</a></body></html>";
+            + "<a href=\"notes/a.html\">Notes</a><img src=\"/logo.png\"><a href=\"http://other.example/x\">X</a><img src=pic.png><a href=/top.html>Top</a>"
+            + "<img src=\"//cdn.example/c.png\"><a href=\"//cdn.example/d.html\">D</a></body></html>";
 
         private static int FreePort()
         {
@@ -29,19 +30,27 @@ namespace Lormezo.Core.Tests
             {
                 server.Prefixes.Add(site + "/");
                 server.Start();
-                Task serve = server.GetContextAsync().ContinueWith(t =>
+                Task serve = Task.Run(async () =>
                 {
-                    byte[] body = Encoding.UTF8.GetBytes(Page);
-                    t.Result.Response.OutputStream.Write(body, 0, body.Length);
-                    t.Result.Response.Close();
+                    foreach (int status in new[] { 200, 404 })
+                    {
+                        HttpListenerContext context = await server.GetContextAsync();
+                        byte[] body = Encoding.UTF8.GetBytes(Page);
+                        context.Response.StatusCode = status;
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                        context.Response.Close();
+                    }
                 });
 
-                PageLoader.LoadFromUrl(site + "/wiki/page.html", out string content, out string title);
+                Assert.Equal(200, PageLoader.LoadFromUrl(site + "/wiki/page.html", out string content, out string title));
+                Assert.Equal(404, PageLoader.LoadFromUrl(site + "/wiki/gone.html", out string missing, out _));
                 await serve;
 
+                Assert.Null(missing);
                 Assert.Equal("Owls", title);
                 Assert.Equal("<img src=\"" + site + "/wiki/img/owl.png\"><a href=\"" + site + "/about.html\">About</a><a href=\"" + site + "/wiki/notes/a.html\">Notes</a>"
-                    + "<img src=\"" + site + "/logo.png\"><a href=\"http://other.example/x\">X</a>", content);
+                    + "<img src=\"" + site + "/logo.png\"><a href=\"http://other.example/x\">X</a><img src=\"" + site + "/wiki/pic.png\"><a href=\"" + site + "/top.html\">Top</a>"
+                    + "<img src=\"//cdn.example/c.png\"><a href=\"//cdn.example/d.html\">D</a>", content);
             }
         }
 
@@ -50,8 +59,7 @@ namespace Lormezo.Core.Tests
         {
             string url = "http://127.0.0.1:" + FreePort() + "/page.html";
 
-            PageLoader.LoadFromUrl(url, out string content, out string title);
-
+            Assert.Equal(0, PageLoader.LoadFromUrl(url, out string content, out string title));
             Assert.Null(content);
             Assert.Equal(url, title);
         }

@@ -13,14 +13,14 @@ namespace Lormezo.Core.Tests
     public class UtilitiesTests : TempFolder
     {
         [Fact]
-        public void HashIsTenIterationsOfPbkdf2OverANewSalt()
+        public void HashIsAHundredThousandIterationsOfPbkdf2OverANewSalt()
         {
             string[] first = Hasher.Hash("secret").Split('.');
             string[] second = Hasher.Hash("secret").Split('.');
 
-            Assert.Equal("10", first[0]);
+            Assert.Equal("100000", first[0]);
             Assert.NotEqual(first[1], second[1]);
-            byte[] hash = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes("secret"), Convert.FromBase64String(first[1]), 10, HashAlgorithmName.SHA1, 25);
+            byte[] hash = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes("secret"), Convert.FromBase64String(first[1]), 100000, HashAlgorithmName.SHA1, 25);
             Assert.Equal(Convert.ToBase64String(hash), first[2]);
         }
 
