@@ -95,7 +95,7 @@ namespace Lormezo.Core.Utilities
                 content = requestMatch.Result("${body}");
             }
 
-            request = new Regex("src\\s*=\\s*(?:\"|')?(?!http)(?!/)(?<imgSrc>[^\"'>]+)(?:[\"']|(?=>))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+            request = new Regex("src\\s*=\\s*(?<q>\"|')?(?!http)(?!/)(?<imgSrc>(?(q)[^\"'>]+|[^\"'>\\s]+))(?(q)[\"']|(?=[\\s>]))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
             requestMatch = request.Match(content);
             if (requestMatch.Success)
             {
@@ -103,14 +103,14 @@ namespace Lormezo.Core.Utilities
                 content = request.Replace(content, replace);
             }
 
-            request = new Regex("src\\s*=\\s*(?:\"|')?(?!http)(?<imgSrc>[/](?!/)[^\"'>]+)(?:[\"']|(?=>))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+            request = new Regex("src\\s*=\\s*(?<q>\"|')?(?!http)(?<imgSrc>[/](?!/)(?(q)[^\"'>]+|[^\"'>\\s]+))(?(q)[\"']|(?=[\\s>]))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
             requestMatch = request.Match(content);
             if (requestMatch.Success)
             {
                 content = request.Replace(content, "src=\"" + fulldomain + "${imgSrc}\"");
             }
 
-            request = new Regex("href\\s*=\\s*(?:\"|')?(?!http)(?!/)(?<href>[^\"'>]+)(?:[\"']|(?=>))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+            request = new Regex("href\\s*=\\s*(?<q>\"|')?(?!http)(?!/)(?<href>(?(q)[^\"'>]+|[^\"'>\\s]+))(?(q)[\"']|(?=[\\s>]))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
             requestMatch = request.Match(content);
             if (requestMatch.Success)
             {
@@ -118,7 +118,7 @@ namespace Lormezo.Core.Utilities
                 content = request.Replace(content, replace);
             }
 
-            request = new Regex("href\\s*=\\s*(?:\"|')?(?!http)(?<href>[/](?!/)[^\"'>]+)(?:[\"']|(?=>))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+            request = new Regex("href\\s*=\\s*(?<q>\"|')?(?!http)(?<href>[/](?!/)(?(q)[^\"'>]+|[^\"'>\\s]+))(?(q)[\"']|(?=[\\s>]))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
             requestMatch = request.Match(content);
             if (requestMatch.Success)
             {

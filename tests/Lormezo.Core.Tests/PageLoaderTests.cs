@@ -10,7 +10,7 @@ namespace Lormezo.Core.Tests
     public class PageLoaderTests
     {
         private const string Page = "<html><head><title>Owls</title></head><body class=\"main\"><img src=\"img/owl.png\"><a href='/about.html'>About</a>"
-            + "<a href=\"notes/a.html\">Notes</a><img src=\"/logo.png\"><a href=\"http://other.example/x\">X</a><img src=pic.png><a href=/top.html>Top</a>"
+            + "<a href=\"notes/a.html\">Notes</a><img src=\"/logo.png\"><a href=\"http://other.example/x\">X</a><img src=pic.png><a href=/top.html>Top</a><img src=owl.png alt=Owl>"
             + "<img src=\"//cdn.example/c.png\"><a href=\"//cdn.example/d.html\">D</a></body></html>";
 
         private static int FreePort()
@@ -49,7 +49,7 @@ namespace Lormezo.Core.Tests
                 Assert.Null(missing);
                 Assert.Equal("Owls", title);
                 Assert.Equal("<img src=\"" + site + "/wiki/img/owl.png\"><a href=\"" + site + "/about.html\">About</a><a href=\"" + site + "/wiki/notes/a.html\">Notes</a>"
-                    + "<img src=\"" + site + "/logo.png\"><a href=\"http://other.example/x\">X</a><img src=\"" + site + "/wiki/pic.png\"><a href=\"" + site + "/top.html\">Top</a>"
+                    + "<img src=\"" + site + "/logo.png\"><a href=\"http://other.example/x\">X</a><img src=\"" + site + "/wiki/pic.png\"><a href=\"" + site + "/top.html\">Top</a><img src=\"" + site + "/wiki/owl.png\" alt=Owl>"
                     + "<img src=\"//cdn.example/c.png\"><a href=\"//cdn.example/d.html\">D</a>", content);
             }
         }
