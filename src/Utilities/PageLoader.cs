@@ -68,6 +68,7 @@ namespace Lormezo.Core.Utilities
             string fulldomain = null;
 
             System.Uri uri = new System.Uri(url);
+            url = uri.GetLeftPart(System.UriPartial.Path);
 
             bool hasFileExtension = false;
             Regex request = new Regex(@"[/]+(.*)\.\w{2,4}$", RegexOptions.Compiled);
@@ -95,7 +96,7 @@ namespace Lormezo.Core.Utilities
                 content = requestMatch.Result("${body}");
             }
 
-            request = new Regex("src\\s*=\\s*(?<q>\"|')?(?!http)(?!/)(?<imgSrc>(?(q)[^\"'>]+|[^\"'>\\s]+))(?(q)[\"']|(?=[\\s>]))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+            request = new Regex("src\\s*=\\s*(?<q>\"|')?(?![a-z][a-z0-9+.\\-]*:)(?!/)(?<imgSrc>(?(q)[^\"'>]+|[^\"'>\\s]+))(?(q)[\"']|(?=[\\s>]))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
             requestMatch = request.Match(content);
             if (requestMatch.Success)
             {
@@ -110,7 +111,7 @@ namespace Lormezo.Core.Utilities
                 content = request.Replace(content, "src=\"" + fulldomain + "${imgSrc}\"");
             }
 
-            request = new Regex("href\\s*=\\s*(?<q>\"|')?(?!http)(?!/)(?<href>(?(q)[^\"'>]+|[^\"'>\\s]+))(?(q)[\"']|(?=[\\s>]))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+            request = new Regex("href\\s*=\\s*(?<q>\"|')?(?![a-z][a-z0-9+.\\-]*:)(?!/)(?<href>(?(q)[^\"'>]+|[^\"'>\\s]+))(?(q)[\"']|(?=[\\s>]))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
             requestMatch = request.Match(content);
             if (requestMatch.Success)
             {
