@@ -111,7 +111,7 @@ namespace Lormezo.Core.Utilities
                 content = request.Replace(content, "src=\"" + fulldomain + "${imgSrc}\"");
             }
 
-            request = new Regex("href\\s*=\\s*(?<q>\"|')?(?![a-z][a-z0-9+.\\-]*:)(?!/)(?<href>(?(q)[^\"'>]+|[^\"'>\\s]+))(?(q)[\"']|(?=[\\s>]))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
+            request = new Regex("href\\s*=\\s*(?<q>\"|')?(?![a-z][a-z0-9+.\\-]*:|#)(?!/)(?<href>(?(q)[^\"'>]+|[^\"'>\\s]+))(?(q)[\"']|(?=[\\s>]))", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
             requestMatch = request.Match(content);
             if (requestMatch.Success)
             {

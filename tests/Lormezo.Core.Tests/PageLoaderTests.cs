@@ -69,8 +69,8 @@ namespace Lormezo.Core.Tests
         {
             Assert.Equal("<a href=\"https://site.example/docs/a.html\">A</a><img src=\"https://site.example/i.png\">",
                 PageLoader.ConvertHtml("https://site.example/docs", "<body><a href=\"a.html\">A</a><img src=\"/i.png\"></body>"));
-            Assert.Equal("<a href=\"https://site.example/docs/a.html\">A</a><a href=\"mailto:ann@site.example\">Ann</a><img src=\"data:image/gif;base64,R0lG\">",
-                PageLoader.ConvertHtml("https://site.example/docs/index.php?title=Owl#top", "<body><a href=\"a.html\">A</a><a href=\"mailto:ann@site.example\">Ann</a><img src=\"data:image/gif;base64,R0lG\"></body>"));
+            Assert.Equal("<a href=\"https://site.example/docs/a.html\">A</a><a href=\"mailto:ann@site.example\">Ann</a><a href=\"#owls\">Owls</a><img src=\"data:image/gif;base64,R0lG\">",
+                PageLoader.ConvertHtml("https://site.example/docs/index.php?title=Owl#top", "<body><a href=\"a.html\">A</a><a href=\"mailto:ann@site.example\">Ann</a><a href=\"#owls\">Owls</a><img src=\"data:image/gif;base64,R0lG\"></body>"));
         }
     }
 }
